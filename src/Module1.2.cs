@@ -274,6 +274,7 @@ internal partial class Module1
 
 	internal static unsafe void delete(void* pointer, void* size)
 	{
+		free(pointer);
 	}
 
 	/// <summary>
@@ -409,7 +410,7 @@ internal partial class Module1
 	/// Windows Forms needs a single-threaded apartment.
 	/// </summary>
 	[System.STAThread]
-	internal static int main()
+	internal static int Main()
 	{
 		bool h;
 		Forms.Form1 form = null;
