@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -27,6 +28,17 @@ public class WindowTests
         Assert.True(done());
     }
 
+    // ScanArea's worker spins until reading a marker fails. Taking one away ends it, so that it
+    // does not hold a core through the tests after it.
+    internal static void EndScanAreas()
+    {
+        foreach (Forms.ScanArea scan in Application.OpenForms.OfType<Forms.ScanArea>().ToList())
+        {
+            typeof(Forms.ScanArea).GetField("pictureBox2", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scan, null);
+            scan.Dispose();
+        }
+    }
+
     [Fact]
     public void MainWindowOpensScanAreaAndUpdateFromItsButtons()
     {
@@ -37,9 +49,11 @@ public class WindowTests
             Field<Button>(main, "button1").PerformClick();
             WaitFor(() => Application.OpenForms.OfType<Forms.ScanArea>().Any(f => f.Visible));
             Field<Button>(main, "button2").PerformClick();
-            WaitFor(() => Application.OpenForms.OfType<Forms.UpdateForm>().Any(f => f.Visible));
-            foreach (Form opened in Application.OpenForms.Cast<Form>().Where(f => f != main).ToList())
-                opened.Dispose();
+            Forms.UpdateForm update = Application.OpenForms.OfType<Forms.UpdateForm>().Single();
+            Assert.True(update.Visible);
+            WaitFor(() => !Field<BackgroundWorker>(update, "backgroundWorker1").IsBusy);
+            EndScanAreas();
+            update.Dispose();
         }
     }
 
@@ -62,7 +76,7 @@ public class WindowTests
                     && Field<int>(typeof(Forms.ScanArea), "yPic" + (marker + 1)) == markers[marker].Top);
             }
             Assert.Equal(40, Field<int>(typeof(Forms.ScanArea), "xPic3"));
-            scan.Dispose();
+            EndScanAreas();
         }
     }
 }

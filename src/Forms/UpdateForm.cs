@@ -80,7 +80,7 @@ namespace Forms
             try
             {
                 string updatepath = Directory.GetCurrentDirectory();
-                string updatelocation = @"https://updates.example/EggoBot/Version.exe";
+                string updatelocation = System.Configuration.ConfigurationManager.AppSettings["UpdateServer"] + @"/EggoBot/Version.exe";
                 string newfile = updatepath + @"\EggoBot_New.exe";
                 string oldfile = updatepath + @"\EggoBot.exe";
                 try
@@ -129,7 +129,7 @@ namespace Forms
             try
             {
                 string updatepath = Directory.GetCurrentDirectory();
-                string updatelocation = @"https://updates.example/EggoBot/EggoBot_Release.exe";
+                string updatelocation = System.Configuration.ConfigurationManager.AppSettings["UpdateServer"] + @"/EggoBot/EggoBot_Release.exe";
                 string newfile = updatepath + @"\EggoBot_New.exe";
                 string oldfile = updatepath + @"\EggoBot.exe";
 
@@ -150,6 +150,7 @@ namespace Forms
         private void UpdateForm_Load(object sender, EventArgs e)
         {
 
+            backgroundWorker1.RunWorkerAsync();
         }
     }
 }
