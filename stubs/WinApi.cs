@@ -143,7 +143,11 @@ internal unsafe partial class Module1
         byte* copy = stackalloc byte[32];
         try
         {
-            Marshal.GetNativeVariantForObject(Marshal.GetObjectForNativeVariant((IntPtr)pvargSrc), (IntPtr)copy);
+            object value = Marshal.GetObjectForNativeVariant((IntPtr)pvargSrc);
+            // Mono reads a type it does not know as null, which only an empty variant may give.
+            if (value == null && *(short*)pvargSrc != 0)
+                return DispBadVarType;
+            Marshal.GetNativeVariantForObject(value, (IntPtr)copy);
         }
         catch (Exception)
         {
