@@ -1,0 +1,103 @@
+using System;
+using System.Runtime.InteropServices;
+using Xunit;
+
+public unsafe class StdLibTests
+{
+    [DllImport("libc")] static extern IntPtr mmap(IntPtr address, UIntPtr length, int protection, int flags, int file, IntPtr offset);
+
+    // Zeroed memory below 4 GiB (MAP_32BIT), where the helpers' 32-bit pointer fields hold.
+    static byte* Low(int bytes)
+    {
+        return (byte*)mmap(IntPtr.Zero, (UIntPtr)(uint)bytes, 3, 0x62, -1, IntPtr.Zero);
+    }
+
+    [Fact]
+    public void InlineStringsAssignAppendAndCompare()
+    {
+        byte* left = stackalloc byte[28];
+        byte* right = stackalloc byte[28];
+        sbyte* fishy = stackalloc sbyte[] { (sbyte)'f', (sbyte)'i', (sbyte)'s', (sbyte)'h', (sbyte)'y', 0 };
+        Module1.InitString((std.hw*)left);
+        Module1.AssignString((std.hw*)left, fishy + 5);
+        Assert.Equal(0u, Module1.StringSize((std.hw*)left));
+        Module1.AssignString((std.hw*)left, fishy);
+        Module1.AppendChar((std.hw*)left, (sbyte)'!');
+        Assert.Equal(6u, Module1.StringSize((std.hw*)left));
+        Assert.Equal("fishy!\0", new string((sbyte*)left + 4, 0, 7));
+
+        Module1.InitString((std.hw*)right);
+        Module1.AssignString((std.hw*)right, fishy);
+        Assert.True(Module1.AreNotEqual((std.hw*)right, (std.hw*)left));
+        Module1.AppendChar((std.hw*)right, (sbyte)'?');
+        Assert.False(Module1.AreEqual((std.hw*)left, (std.hw*)right));
+        Module1.EraseFrom((std.hw*)right, 5u);
+        Module1.AppendChar((std.hw*)right, (sbyte)'!');
+        Assert.True(Module1.AreEqual((std.hw*)left, (std.hw*)right));
+        Assert.Throws<ArgumentOutOfRangeException>(() => Module1.EraseFrom((std.hw*)right, 7u));
+        Assert.Equal(6u, Module1.StringSize((std.hw*)right));
+    }
+
+    [Fact]
+    public void GrowthAndAllocationAtTheirLimits()
+    {
+        int* vector = stackalloc int[] { 0, 0, 0, 10 * 28 };
+        Assert.Equal(15u, Module1.CalculateGrowth((std.wl*)vector, 11u));
+        Assert.Equal(20u, Module1.CalculateGrowth((std.wl*)vector, 20u));
+        vector[3] = 0;
+        Assert.Equal(1u, Module1.CalculateGrowth((std.wl*)vector, 1u));
+
+        Assert.True(Module1.Allocate(null, 0u) == null);
+        Assert.True(Module1.Allocate(null, 146u) != null);
+        Assert.True(Module1.Allocate(null, 147u) != null);
+        // 153391690 * 28 wraps to 24 bytes; the size asked for is uint.MaxValue instead.
+        Assert.Throws<OutOfMemoryException>(() => Module1.Allocate(null, 153391690u));
+    }
+
+    [Fact]
+    public void DestroyingAContainerOrphansItsIterators()
+    {
+        byte* memory = Low(64);
+        int* container = (int*)memory;
+        int* proxy = (int*)(memory + 8);
+        std._Iterator_base12* first = (std._Iterator_base12*)(memory + 16);
+        std._Iterator_base12* second = (std._Iterator_base12*)(memory + 32);
+        std._Iterator_base12* source = (std._Iterator_base12*)(memory + 48);
+        *container = (int)proxy;
+        *proxy = (int)container;
+        *(int*)source = (int)proxy;
+        Module1.IteratorBaseCopy(first, source);
+        Module1.IteratorBaseCopy(second, source);
+        Assert.Equal(new[] { (int)proxy, (int)proxy, (int)second }, new[] { *(int*)first, *(int*)second, proxy[1] });
+
+        Module1.ContainerBaseDestroy((std._Container_base12*)container);
+        Assert.Equal(new[] { 0, 0, 0 }, new[] { *(int*)first, *(int*)second, proxy[1] });
+    }
+
+    [Fact]
+    public void PutBackStepsBackThenUsesItsOneByteAreaOnce()
+    {
+        byte* memory = Low(128);
+        std.wm* buffer = (std.wm*)memory;
+        std.js* stream = (std.js*)buffer;
+        sbyte* text = (sbyte*)memory + 100;
+        text[0] = (sbyte)'a';
+        text[1] = (sbyte)'b';
+        Module1.ccm(stream, text, text + 2, text + 2);
+        Assert.Equal(-1, Module1.PutBack(buffer, 'x'));
+        Assert.Equal('b', Module1.PutBack(buffer, 'b'));
+        Assert.Equal(0, Module1.PutBack(buffer, -1));
+        Assert.True(Module1.ccg(stream) == text);
+
+        // A FILE and a converter are set, so the byte goes to the put-back area.
+        *(int*)(memory + 76) = 1;
+        *(int*)(memory + 56) = 1;
+        Assert.Equal('x', Module1.PutBack(buffer, 'x'));
+        Assert.Equal((sbyte)'x', *(sbyte*)(memory + 60));
+        Assert.True(Module1.cch(stream) == memory + 60 && Module1.cce(stream) == memory + 61);
+        Assert.Equal(-1, Module1.PutBack(buffer, 'y'));
+        Module1.SetPutbackBuffer(buffer);
+        Module1.RestoreBuffer(buffer);
+        Assert.True(Module1.cch(stream) == text && Module1.ccg(stream) == text && Module1.cce(stream) == text + 2);
+    }
+}
