@@ -5,11 +5,23 @@ using Xunit;
 public unsafe class StdLibTests
 {
     [DllImport("libc")] static extern IntPtr mmap(IntPtr address, UIntPtr length, int protection, int flags, int file, IntPtr offset);
+    [DllImport("libc")] static extern int munmap(IntPtr address, UIntPtr length);
 
-    // Zeroed memory below 4 GiB (MAP_32BIT), where the helpers' 32-bit pointer fields hold.
+    // Zeroed memory below 2 GiB, where the helpers' 32-bit pointer fields hold (they read back sign-extended).
+    // Each address is asked for with MAP_PRIVATE | MAP_ANONYMOUS | MAP_FIXED_NOREPLACE, the same flags on
+    // x86-64 and arm64, going on to the next 64 KiB where one is taken.
     static byte* Low(int bytes)
     {
-        return (byte*)mmap(IntPtr.Zero, (UIntPtr)(uint)bytes, 3, 0x62, -1, IntPtr.Zero);
+        for (long address = 0x10000000; address < 0x80000000L; address += 0x10000)
+        {
+            long got = (long)mmap((IntPtr)address, (UIntPtr)(uint)bytes, 3, 0x100022, -1, IntPtr.Zero);
+            if (got == address)
+                return (byte*)got;
+            if (got != -1)
+                munmap((IntPtr)got, (UIntPtr)(uint)bytes); // a kernel without the flag took the address as a hint
+        }
+        Assert.Fail("No memory below 2 GiB came back from mmap.");
+        return null;
     }
 
     [Fact]
