@@ -110,16 +110,18 @@ namespace Forms
                             Console.WriteLine("error");
                         }
 
-                        File.Copy(newfile, oldfile);
+                        File.Copy(newfile, oldfile, true);
                         File.Delete(newfile);
                     }
                 }
 
-                Close();
+                if (!IsDisposed)
+                    Invoke(new MethodInvoker(Close));
                 Environment.Exit(0);
             }
             catch (Exception)
             {
+                Invoke(new MethodInvoker(() => checkupdate.Text = "Update failed"));
             }
         }
 
