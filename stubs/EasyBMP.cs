@@ -1,4 +1,4 @@
-// Stand-in for the parts of the EasyBMP bitmap library that Module1.2.cs calls but does not hold.
+// Stand-in for the parts of the EasyBMP bitmap library that Module1.EasyBMPAndStd.cs calls but does not hold.
 internal unsafe partial class Module1
 {
     /// <summary>Whether EasyBMP prints its warnings; on until a caller turns them off.</summary>
