@@ -128,7 +128,7 @@ internal unsafe partial class Module1
         return lp;
     }
 
-    internal static void FreeHeldPointer(ATL.gf* holder)
+    internal static void FreeHeldPointer(ATL.CHeapPtr* holder)
     {
         free(*(void**)holder);
         *(void**)holder = null;
@@ -164,7 +164,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Results 0 and 80 are returned unchanged. Every other code passes an HRESULT to awy; the
+    /// Results 0 and 80 are returned unchanged. Every other code passes an HRESULT to AtlThrow; the
     /// default case then returns 0 instead of the code.
     /// </summary>
     internal static int CrtErrorCheck(int nError)
@@ -175,15 +175,15 @@ internal unsafe partial class Module1
             case ErrnoTruncate:
                 return nError;
             case ErrnoNoMemory:
-                awy(HResultOutOfMemory);
-                awy(HResultInvalidArg);
+                AtlThrow(HResultOutOfMemory);
+                AtlThrow(HResultInvalidArg);
                 return nError;
             case ErrnoInvalid:
             case ErrnoRange:
-                awy(HResultInvalidArg);
+                AtlThrow(HResultInvalidArg);
                 return nError;
             default:
-                awy(HResultFail);
+                AtlThrow(HResultFail);
                 return 0;
         }
     }
@@ -196,17 +196,17 @@ internal unsafe partial class Module1
             case ErrnoTruncate:
                 return;
             case ErrnoNoMemory:
-                awy(HResultOutOfMemory);
-                awy(HResultInvalidArg);
-                awy(HResultFail);
+                AtlThrow(HResultOutOfMemory);
+                AtlThrow(HResultInvalidArg);
+                AtlThrow(HResultFail);
                 return;
             case ErrnoInvalid:
             case ErrnoRange:
-                awy(HResultInvalidArg);
-                awy(HResultFail);
+                AtlThrow(HResultInvalidArg);
+                AtlThrow(HResultFail);
                 return;
             default:
-                awy(HResultFail);
+                AtlThrow(HResultFail);
                 return;
         }
     }
@@ -239,9 +239,9 @@ internal unsafe partial class Module1
     internal static int CriticalSectionInit(ATL.CComCriticalSection* section)
     {
         int result = 0;
-        // A zero result from cao is turned into an HRESULT from the thread's last error, so that
-        // error must be read before any other API call.
-        if (cao((_RTL_CRITICAL_SECTION*)section, 0u, 0u) == 0)
+        // A zero result from InitializeCriticalSectionEx is turned into an HRESULT from the thread's
+        // last error, so that error must be read before any other API call.
+        if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)section, 0u, 0u) == 0)
             result = HRESULT_FROM_WIN32(GetLastError());
         return result;
     }
@@ -264,7 +264,7 @@ internal unsafe partial class Module1
         HRSRC__* resource = FindResourceW(hInstance, (ushort)((id >> 4) + 1u), 6);
         if (resource == null)
             return null;
-        return axi(hInstance, resource, id);
+        return AtlGetStringResourceImage(hInstance, resource, id);
     }
 
     internal static ATL.ATLSTRINGRESOURCEIMAGE* FindStringResourceImage(HINSTANCE__* hInstance, uint id, ushort wLanguage)
@@ -272,7 +272,7 @@ internal unsafe partial class Module1
         HRSRC__* resource = FindResourceExW(hInstance, 6, (ushort)((id >> 4) + 1u), wLanguage);
         if (resource == null)
             return null;
-        return axi(hInstance, resource, id);
+        return AtlGetStringResourceImage(hInstance, resource, id);
     }
 
     internal static ATL.CComBSTR* ComBstrCopy(ATL.CComBSTR* bstr, ATL.CComBSTR* src)
@@ -282,7 +282,7 @@ internal unsafe partial class Module1
         // A null source gives a null copy with no error; only a failed copy of a non-null source
         // reports out of memory.
         if (*(char**)src != null && copy == null)
-            awy(HResultOutOfMemory);
+            AtlThrow(HResultOutOfMemory);
         return bstr;
     }
 
@@ -309,7 +309,7 @@ internal unsafe partial class Module1
         {
             *(short*)variant = VariantTypeError;
             *(int*)((byte*)variant + 8) = hr;
-            awy(hr);
+            AtlThrow(hr);
         }
         return variant;
     }
@@ -330,7 +330,7 @@ internal unsafe partial class Module1
         {
             *(short*)variant = VariantTypeError;
             *(int*)((byte*)variant + 8) = hr;
-            awy(hr);
+            AtlThrow(hr);
         }
     }
 
@@ -360,7 +360,7 @@ internal unsafe partial class Module1
 
     internal static void RegisterExitCleanup()
     {
-        _atexit_m((delegate*<void>)&azp);
+        _atexit_m((delegate*<void>)&ExitCleanup);
     }
 
     /// <summary>
@@ -377,7 +377,7 @@ internal unsafe partial class Module1
         *(HKEY__**)key = null;
         *(uint*)((byte*)key + 4) = 0u;
         *(ATL.CAtlTransactionManager**)((byte*)key + 8) = null;
-        azs(regKey, hKey);
+        RegKeyAttach(regKey, hKey);
         *(uint*)((byte*)regKey + 4) = samWOW64;
         *(ATL.CAtlTransactionManager**)((byte*)regKey + 8) = transactionManager;
         return regKey;
@@ -407,11 +407,11 @@ internal unsafe partial class Module1
         // Any size other than 44 is rejected rather than risk reading the wrong layout.
         if (size != WinModuleSize)
             return HResultInvalidArg;
-        ATL.kn* classInfo = (ATL.kn*)((byte*)pWinModule + 32);
+        ATL.CSimpleArray* classInfo = (ATL.CSimpleArray*)((byte*)pWinModule + 32);
         // The class count at offset 36 is read again on every pass.
         for (int i = 0; i < *(int*)((byte*)pWinModule + 36); i++)
-            UnregisterClassW(*bex(classInfo, i), hInst);
-        bey(classInfo);
+            UnregisterClassW(*SimpleArrayAt(classInfo, i), hInst);
+        SimpleArrayRemoveAll(classInfo);
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)pWinModule + 4));
         *(uint*)pWinModule = 0u;
         return 0;
@@ -508,17 +508,17 @@ internal unsafe partial class Module1
             case ErrnoTruncate:
                 return;
             case ErrnoNoMemory:
-                awy(HResultOutOfMemory);
-                awy(HResultInvalidArg);
-                awy(HResultFail);
+                AtlThrow(HResultOutOfMemory);
+                AtlThrow(HResultInvalidArg);
+                AtlThrow(HResultFail);
                 return;
             case ErrnoInvalid:
             case ErrnoRange:
-                awy(HResultInvalidArg);
-                awy(HResultFail);
+                AtlThrow(HResultInvalidArg);
+                AtlThrow(HResultFail);
                 return;
             default:
-                awy(HResultFail);
+                AtlThrow(HResultFail);
                 return;
         }
     }
@@ -526,7 +526,7 @@ internal unsafe partial class Module1
     internal static ATL.CStringData* StringMgrGetNilString(ATL.CAtlStringMgr* manager)
     {
         ATL.CStringData* nilData = (ATL.CStringData*)((byte*)manager + 8);
-        bad(nilData);
+        StringDataAddRef(nilData);
         return nilData;
     }
 
@@ -545,13 +545,13 @@ internal unsafe partial class Module1
 
     internal static ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer* StringMgrStaticInitializerInit(ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer* initializer)
     {
-        bap();
+        StringMgrGetInstance();
         return initializer;
     }
 
     internal static void StringMgrStaticInitialize()
     {
-        bap();
+        StringMgrGetInstance();
     }
 
     internal static void GdiplusDelete(void* in_pVoid)
@@ -667,8 +667,8 @@ internal unsafe partial class Module1
 
     internal static ATL.ATLImplementationDetails.CImageStaticInitializer* ImageStaticInitializerInit(ATL.ATLImplementationDetails.CImageStaticInitializer* initializer)
     {
-        bbz();
-        bcb();
+        ImageGetInitGdiPlusInstance();
+        ImageGetDCCacheInstance();
         return initializer;
     }
 
@@ -677,7 +677,7 @@ internal unsafe partial class Module1
         *(uint*)init = 0u;
         *(int*)((byte*)init + 28) = 0;
         *(int*)((byte*)init + 32) = 0;
-        if (cao((_RTL_CRITICAL_SECTION*)((byte*)init + 4), 0u, 0u) == 0)
+        if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)((byte*)init + 4), 0u, 0u) == 0)
             *(int*)((byte*)init + 32) = HRESULT_FROM_WIN32(GetLastError());
         return init;
     }
@@ -748,12 +748,12 @@ internal unsafe partial class Module1
     {
         // Only an image whose handle at offset 4 is set gets its bitmap deleted.
         if (*(void**)((byte*)image + 4) != null)
-            DeleteObject((void*)bct(image));
+            DeleteObject((void*)ImageDetach(image));
     }
 
     internal static bool ImageInitGdiPlus()
     {
-        return bci(bbz());
+        return InitGdiPlusStartup(ImageGetInitGdiPlusInstance());
     }
 
     internal static void ExceptionPtrDestroy(std.exception_ptr* exception)

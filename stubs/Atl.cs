@@ -1,5 +1,5 @@
-// Stand-in for the ATL library internals the helpers call, under their decompiled names, over the
-// 32-bit layout the helpers read (pointers kept in 4-byte fields).
+// Stand-in for the ATL library internals the helpers call, over the 32-bit layout the helpers read
+// (pointers kept in 4-byte fields).
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -10,8 +10,8 @@ internal unsafe partial class Module1
     private static ATL.CImage.CInitGDIPlus* initGdiPlus;
     private static ATL.CImage.CDCCache* dcCache;
 
-    /// <summary>AtlThrow: throws the exception for hr and never returns.</summary>
-    internal static void awy(int hr)
+    /// <summary>Throws the exception for hr and never returns.</summary>
+    internal static void AtlThrow(int hr)
     {
         Marshal.ThrowExceptionForHR(hr);
         throw new COMException(null, hr);
@@ -22,7 +22,7 @@ internal unsafe partial class Module1
     /// chars; null when it is empty. A module run by Mono has no native resources to load, so
     /// the block is read where hResource points.
     /// </summary>
-    internal static ATL.ATLSTRINGRESOURCEIMAGE* axi(HINSTANCE__* hInstance, HRSRC__* hResource, uint id)
+    internal static ATL.ATLSTRINGRESOURCEIMAGE* AtlGetStringResourceImage(HINSTANCE__* hInstance, HRSRC__* hResource, uint id)
     {
         ushort* image = (ushort*)hResource;
         for (uint i = 0u; i < (id & 15u); i++)
@@ -31,26 +31,26 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CRegKey::Attach.</summary>
-    internal static void azs(ATL.CRegKey* regKey, HKEY__* hKey)
+    internal static void RegKeyAttach(ATL.CRegKey* regKey, HKEY__* hKey)
     {
         *(HKEY__**)regKey = hKey;
     }
 
     /// <summary>The module's exit teardown: no class factories are registered, so it shuts GDI+ down if it was started.</summary>
-    internal static void azp()
+    internal static void ExitCleanup()
     {
         if (initGdiPlus != null)
             InitGdiPlusRelease(initGdiPlus);
     }
 
     /// <summary>CStringData::AddRef.</summary>
-    internal static void bad(ATL.CStringData* data)
+    internal static void StringDataAddRef(ATL.CStringData* data)
     {
         Interlocked.Increment(ref *(int*)((byte*)data + 12));
     }
 
     /// <summary>The process's one string manager, its nil string data at 8.</summary>
-    internal static ATL.IAtlStringMgr* bap()
+    internal static ATL.IAtlStringMgr* StringMgrGetInstance()
     {
         if (stringManager == null)
         {
@@ -63,14 +63,14 @@ internal unsafe partial class Module1
         return stringManager;
     }
 
-    internal static ATL.CImage.CInitGDIPlus* bbz()
+    internal static ATL.CImage.CInitGDIPlus* ImageGetInitGdiPlusInstance()
     {
         if (initGdiPlus == null)
             initGdiPlus = InitGdiPlusInit((ATL.CImage.CInitGDIPlus*)@new((uint)sizeof(ATL.CImage.CInitGDIPlus)));
         return initGdiPlus;
     }
 
-    internal static ATL.CImage.CDCCache* bcb()
+    internal static ATL.CImage.CDCCache* ImageGetDCCacheInstance()
     {
         if (dcCache == null)
             dcCache = DCCacheInit((ATL.CImage.CDCCache*)@new((uint)sizeof(ATL.CImage.CDCCache)));
@@ -78,7 +78,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Starts GDI+ once, under the section at 4, keeping the token at 0.</summary>
-    internal static bool bci(ATL.CImage.CInitGDIPlus* init)
+    internal static bool InitGdiPlusStartup(ATL.CImage.CInitGDIPlus* init)
     {
         _RTL_CRITICAL_SECTION* section = (_RTL_CRITICAL_SECTION*)((byte*)init + 4);
         EnterCriticalSection(section);
@@ -98,20 +98,20 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CImage::Detach: the bitmap handle at 4, now cleared.</summary>
-    internal static void* bct(ATL.CImage* image)
+    internal static void* ImageDetach(ATL.CImage* image)
     {
         void* bitmap = *(void**)((byte*)image + 4);
         *(void**)((byte*)image + 4) = null;
         return bitmap;
     }
 
-    internal static ushort* bex(ATL.kn* atoms, int i)
+    internal static ushort* SimpleArrayAt(ATL.CSimpleArray* atoms, int i)
     {
         return (ushort*)*(int*)atoms + i;
     }
 
     /// <summary>RemoveAll: frees the array and zeroes its pointer, count and capacity.</summary>
-    internal static void bey(ATL.kn* atoms)
+    internal static void SimpleArrayRemoveAll(ATL.CSimpleArray* atoms)
     {
         free((void*)*(int*)atoms);
         *(int*)atoms = 0;

@@ -55,9 +55,9 @@ namespace ATL
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CWin32Heap { }
     internal struct IAtlStringMgr { }
     [StructLayout(LayoutKind.Sequential, Size = 44)] internal struct _ATL_WIN_MODULE70 { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct gf { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CHeapPtr { }
     /// <summary>An array of class atoms: pointer at 0, count at 4, capacity at 8.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct kn { }
+    [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CSimpleArray { }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
     internal struct CImage

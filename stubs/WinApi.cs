@@ -32,8 +32,8 @@ internal unsafe partial class Module1
         throw new ExternalException("Exception 0x" + dwExceptionCode.ToString("X8"), (int)dwExceptionCode);
     }
 
-    /// <summary>InitializeCriticalSectionEx: a re-entrant lock for the section's address.</summary>
-    internal static int cao(_RTL_CRITICAL_SECTION* lpCriticalSection, uint dwSpinCount, uint Flags)
+    /// <summary>A re-entrant lock for the section's address.</summary>
+    internal static int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* lpCriticalSection, uint dwSpinCount, uint Flags)
     {
         lock (criticalSections)
             criticalSections[(IntPtr)lpCriticalSection] = new object();

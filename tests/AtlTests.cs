@@ -71,7 +71,7 @@ public unsafe class AtlTests
         new System.Drawing.Bitmap(1, 1).Dispose();
         byte* memory = stackalloc byte[36];
         ATL.CImage.CInitGDIPlus* init = Module1.InitGdiPlusInit((ATL.CImage.CInitGDIPlus*)memory);
-        Assert.True(Module1.bci(init));
+        Assert.True(Module1.InitGdiPlusStartup(init));
         Module1.InitGdiPlusIncrementCount(init);
         Module1.InitGdiPlusIncrementCount(init);
         Module1.InitGdiPlusDecrementCount(init);
