@@ -798,14 +798,14 @@ internal unsafe partial class Module1
 
     internal static void ContainerBaseDestroy(std._Container_base12* container)
     {
-        bdq(container);
+        OrphanAll(container);
     }
 
     internal static std._Iterator_base12* IteratorBaseCopy(std._Iterator_base12* iterator, std._Iterator_base12* _Right)
     {
         *(void**)iterator = null;
         *(void**)((byte*)iterator + 4) = null;
-        bdm(iterator, _Right);
+        IteratorBaseAssign(iterator, _Right);
         return iterator;
     }
 

@@ -402,8 +402,8 @@ internal partial class Module1
 
 		member = (std.wk*)((byte*)owner + 112);
 
-		boy(member);
-		cbw((std.jt*)member);
+		DestroyFileStream(member);
+		DestroyIos((std.jt*)member);
 	}
 
 	/// <summary>
@@ -439,7 +439,7 @@ internal partial class Module1
 
 	internal static unsafe void InsertValue(std.wl* list, std.hw* _Val)
 	{
-		bon(list, _Val);
+		VectorPushBack(list, _Val);
 	}
 
 	/// <summary>
@@ -475,21 +475,21 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// When cbs reports true, no converter is kept: offset 56 stays zero. PutBack reads a zero
+	/// When AlwaysNoconv reports true, no converter is kept: offset 56 stays zero. PutBack reads a zero
 	/// there as leave to hand the byte straight back to the file.
 	/// </summary>
 	internal static unsafe void InitCodecvt(std.wm* buffer, std.locale* _Loc)
 	{
 		std.jf* codecvt;
 
-		codecvt = bsv(_Loc);
-		if (cbs((std.codecvt_base*)codecvt))
+		codecvt = GetCodecvt(_Loc);
+		if (AlwaysNoconv((std.codecvt_base*)codecvt))
 		{
 			*(int*)((byte*)buffer + 56) = 0;
 			return;
 		}
 		*(int*)((byte*)buffer + 56) = (int)codecvt;
-		ccl((std.js*)buffer);
+		ClearAreas((std.js*)buffer);
 	}
 
 	/// <summary>
@@ -510,7 +510,7 @@ internal partial class Module1
 				n = 0;
 			if (setvbuf(file, _Buffer, n, (uint)_Count) == 0)
 			{
-				bqy(buffer, file, std.wm._Initfl._Openfl);
+				AttachFile(buffer, file, std.wm._Initfl._Openfl);
 				return (std.js*)buffer;
 			}
 		}
@@ -530,10 +530,10 @@ internal partial class Module1
 		_iobuf* file;
 		sbyte* putback;
 
-		if (ccg(stream) != null && (ulong)cch(stream) < (ulong)ccg(stream)
-			&& (-1 == _Meta || (byte)(*(sbyte*)((byte*)ccg(stream) - 1)) == _Meta))
+		if (GetAreaNext(stream) != null && (ulong)GetAreaStart(stream) < (ulong)GetAreaNext(stream)
+			&& (-1 == _Meta || (byte)(*(sbyte*)((byte*)GetAreaNext(stream) - 1)) == _Meta))
 		{
-			ccc(stream);
+			StepGetAreaBack(stream);
 			n = _Meta;
 			if (_Meta == -1)
 				n = 0;
@@ -549,7 +549,7 @@ internal partial class Module1
 					return _Meta;
 			}
 			putback = (sbyte*)((byte*)buffer + 60);
-			if ((byte*)ccg(stream) != (byte*)putback)
+			if ((byte*)GetAreaNext(stream) != (byte*)putback)
 			{
 				*putback = (sbyte)_Meta;
 				SetPutbackBuffer(buffer);
@@ -613,7 +613,7 @@ internal partial class Module1
 
 	internal static unsafe void MoveRange(std.wl* vector, std.hw* _First, std.hw* _Last, std.hw* _Dest)
 	{
-		bth(_First, _Last, _Dest, (std.wo*)vector);
+		UninitializedMove(_First, _Last, _Dest, (std.wo*)vector);
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -634,7 +634,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// A count above the maximum gives a size of uint.MaxValue instead of a wrapped product. Sizes
-	/// of 4096 bytes and up go through blu, smaller ones through new. Zero gives null.
+	/// of 4096 bytes and up go through AllocateAligned, smaller ones through new. Zero gives null.
 	/// </summary>
 	internal static unsafe std.hw* Allocate(std.wo* allocator, uint _Count)
 	{
@@ -645,7 +645,7 @@ internal partial class Module1
 		if (153391689u < _Count)
 			i = uint.MaxValue;
 		if (i >= 4096u)
-			p = blu(i);
+			p = AllocateAligned(i);
 		else if (i != 0)
 			p = @new(i);
 		else
@@ -665,7 +665,7 @@ internal partial class Module1
 
 	internal static unsafe sbyte* UnwrapIterator(std.ln* iterator)
 	{
-		return brs((std.lq*)iterator);
+		return UnwrapIterator((std.lq*)iterator);
 	}
 
 	internal static unsafe void InitWideString(std.im* str)
@@ -722,12 +722,12 @@ internal partial class Module1
 			while (*end != 0);
 		}
 		n = (int)(end - _Ptr);
-		return bqn(str, _Ptr, (uint)n);
+		return AssignString(str, _Ptr, (uint)n);
 	}
 
 	internal static unsafe std.hw* AppendChar(std.hw* str, sbyte _Ch)
 	{
-		brz(str, _Ch);
+		StringPushBack(str, _Ch);
 		return str;
 	}
 
@@ -741,12 +741,12 @@ internal partial class Module1
 		sbyte* putback;
 
 		putback = (sbyte*)((byte*)buffer + 60);
-		if ((byte*)cch(stream) != (byte*)putback)
+		if ((byte*)GetAreaStart(stream) != (byte*)putback)
 		{
-			*(int*)((byte*)buffer + 80) = (int)cch(stream);
-			*(int*)((byte*)buffer + 84) = (int)cce(stream);
+			*(int*)((byte*)buffer + 80) = (int)GetAreaStart(stream);
+			*(int*)((byte*)buffer + 84) = (int)GetAreaEnd(stream);
 		}
-		ccm(stream, putback, putback, (sbyte*)((byte*)buffer + 61));
+		SetGetArea(stream, putback, putback, (sbyte*)((byte*)buffer + 61));
 	}
 
 	/// <summary>
@@ -757,22 +757,22 @@ internal partial class Module1
 		std.js* stream = (std.js*)buffer;
 		sbyte* saved;
 
-		if ((byte*)cch(stream) == (byte*)buffer + 60)
+		if ((byte*)GetAreaStart(stream) == (byte*)buffer + 60)
 		{
 			saved = (sbyte*)*(int*)((byte*)buffer + 80);
-			ccm(stream, saved, saved, (sbyte*)*(int*)((byte*)buffer + 84));
+			SetGetArea(stream, saved, saved, (sbyte*)*(int*)((byte*)buffer + 84));
 		}
 	}
 
 	internal static unsafe void SetCodecvt(std.wm* buffer, std.jf* _Newpcvt)
 	{
-		if (cbs((std.codecvt_base*)_Newpcvt))
+		if (AlwaysNoconv((std.codecvt_base*)_Newpcvt))
 		{
 			*(int*)((byte*)buffer + 56) = 0;
 			return;
 		}
 		*(int*)((byte*)buffer + 56) = (int)_Newpcvt;
-		ccl((std.js*)buffer);
+		ClearAreas((std.js*)buffer);
 	}
 
 	/// <summary>
@@ -790,12 +790,12 @@ internal partial class Module1
 
 	internal static unsafe void OrphanAll(std.wp* container)
 	{
-		bdq((std._Container_base12*)container);
+		OrphanAll((std._Container_base12*)container);
 	}
 
 	internal static unsafe void OrphanAll(std.wq* container)
 	{
-		bdq((std._Container_base12*)container);
+		OrphanAll((std._Container_base12*)container);
 	}
 
 	internal static unsafe std.wo* GetAllocator(std.wp* container)
@@ -840,7 +840,7 @@ internal partial class Module1
 
 	internal static unsafe void OrphanAll(std.wn* vector)
 	{
-		bdq((std._Container_base12*)vector);
+		OrphanAll((std._Container_base12*)vector);
 	}
 
 	/// <summary>
@@ -848,19 +848,19 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void FreeProxy(std.wn* vector)
 	{
-		bdq((std._Container_base12*)vector);
+		OrphanAll((std._Container_base12*)vector);
 		delete((void*)*(int*)vector, (void*)8u);
 		*(int*)vector = 0;
 	}
 
 	internal static unsafe void DestroyRange(std.wl* vector, std.hw* _First, std.hw* _Last)
 	{
-		btg(_First, _Last, (std.wo*)vector);
+		DestroyRange(_First, _Last, (std.wo*)vector);
 	}
 
 	internal static unsafe void MoveRange(std.wl* vector, std.hw* _First, std.hw* _Last, std.hw* _Dest, std.et tag)
 	{
-		bth(_First, _Last, _Dest, (std.wo*)vector);
+		UninitializedMove(_First, _Last, _Dest, (std.wo*)vector);
 	}
 
 	internal static unsafe uint VectorCapacity(std.wl* vector)
@@ -869,26 +869,26 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// An offset equal to the size is allowed; only a larger offset calls bsf.
+	/// An offset equal to the size is allowed; only a larger offset calls StringOutOfRange.
 	/// </summary>
 	internal static unsafe void CheckOffset(std.lw* str, uint _Off)
 	{
 		if ((uint)(*(int*)((byte*)str + 20)) < _Off)
-			bsf();
+			StringOutOfRange();
 	}
 
 	internal static unsafe void SwapProxy(std.lz* container, std.lz* _Right)
 	{
-		boc((std._Container_base12*)container, (std._Container_base12*)_Right);
+		SwapProxy((std._Container_base12*)container, (std._Container_base12*)_Right);
 	}
 
 	/// <summary>
-	/// Truncates to _Off. An _Off beyond the size calls bsf before any change.
+	/// Truncates to _Off. An _Off beyond the size calls StringOutOfRange before any change.
 	/// </summary>
 	internal static unsafe std.hw* EraseFrom(std.hw* str, uint _Off)
 	{
 		if ((uint)(*(int*)((byte*)str + 20)) < _Off)
-			bsf();
+			StringOutOfRange();
 		SetStringSize(str, _Off);
 		return str;
 	}
@@ -921,7 +921,7 @@ internal partial class Module1
 	internal static unsafe void CheckOffset(std.lt* str, uint _Off)
 	{
 		if ((uint)(*(int*)((byte*)str + 20)) < _Off)
-			bsh();
+			WideStringOutOfRange();
 	}
 
 	internal static unsafe std.wq* GetValuesRef(std.wp* container)
@@ -931,7 +931,7 @@ internal partial class Module1
 
 	internal static unsafe std.jr* ReadLine(std.jr* _Istr, std.hw* _Str, sbyte _Delim)
 	{
-		return cek(_Istr, _Str, _Delim);
+		return GetLine(_Istr, _Str, _Delim);
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -1054,7 +1054,7 @@ internal partial class Module1
 
 	internal static unsafe void DestroySentry(std.jr.sentry* sentry)
 	{
-		buj((std.jr._Sentry_base*)sentry);
+		DestroySentryBase((std.jr._Sentry_base*)sentry);
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -1098,7 +1098,7 @@ internal partial class Module1
 
 	internal static unsafe void ConstructString(std.wo* allocator, std.hw* _Ptr, std.hw* source)
 	{
-		cdr(_Ptr, source);
+		InitString(_Ptr, source);
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -1124,7 +1124,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe int IteratorDistance(std.lo* iterator, std.lo* _Right)
 	{
-		bsg(iterator, _Right);
+		CheckIteratorsCompatible(iterator, _Right);
 		return (*(int*)((byte*)iterator + 8) - *(int*)((byte*)_Right + 8)) >> 1;
 	}
 }

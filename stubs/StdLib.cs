@@ -1,7 +1,6 @@
-// Stand-in for the C++ standard library internals the helpers call, under their decompiled names,
-// over the 32-bit layout the helpers read (pointers kept in 4-byte fields). Iterator debugging,
-// strings and the vector of strings do the real work; the stream internals are plain and keep
-// only what each caller needs.
+// Stand-in for the C++ standard library internals the helpers call, over the 32-bit layout the
+// helpers read (pointers kept in 4-byte fields). Iterator debugging, strings and the vector of
+// strings do the real work; the stream internals are plain and keep only what each caller needs.
 using System;
 
 internal unsafe partial class Module1
@@ -9,7 +8,7 @@ internal unsafe partial class Module1
     private static std.jf* charCodecvt;
 
     /// <summary>Orphans every iterator of the container's proxy.</summary>
-    internal static void bdq(std._Container_base12* container)
+    internal static void OrphanAll(std._Container_base12* container)
     {
         std._Iterator_base12** first = GetFirstIterator(container);
         if (first == null)
@@ -21,7 +20,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The iterator adopts _Right's proxy and joins the front of its list.</summary>
-    internal static void bdm(std._Iterator_base12* iterator, std._Iterator_base12* _Right)
+    internal static void IteratorBaseAssign(std._Iterator_base12* iterator, std._Iterator_base12* _Right)
     {
         int proxy = *(int*)_Right;
         *(int*)iterator = proxy;
@@ -32,7 +31,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Swaps two containers' proxies, each proxy then pointing back at its new container.</summary>
-    internal static void boc(std._Container_base12* container, std._Container_base12* _Right)
+    internal static void SwapProxy(std._Container_base12* container, std._Container_base12* _Right)
     {
         int left = *(int*)container;
         int right = *(int*)_Right;
@@ -44,7 +43,7 @@ internal unsafe partial class Module1
             *(int*)left = (int)_Right;
     }
 
-    internal static void bsg(std.lo* iterator, std.lo* _Right)
+    internal static void CheckIteratorsCompatible(std.lo* iterator, std.lo* _Right)
     {
         if (*(int*)iterator != *(int*)_Right)
             throw new InvalidOperationException("string iterators incompatible");
@@ -63,7 +62,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>assign(_Ptr, _Count).</summary>
-    internal static std.hw* bqn(std.hw* str, sbyte* _Ptr, uint _Count)
+    internal static std.hw* AssignString(std.hw* str, sbyte* _Ptr, uint _Count)
     {
         if ((uint)*(int*)((byte*)str + 24) < _Count)
             ReserveString(str, _Count);
@@ -73,7 +72,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>push_back: a full string grows by half.</summary>
-    internal static void brz(std.hw* str, sbyte _Ch)
+    internal static void StringPushBack(std.hw* str, sbyte _Ch)
     {
         uint size = StringSize(str);
         uint capacity = (uint)*(int*)((byte*)str + 24);
@@ -84,37 +83,37 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Copy-constructs a string with no proxy.</summary>
-    internal static void cdr(std.hw* _Dest, std.hw* _Src)
+    internal static void InitString(std.hw* _Dest, std.hw* _Src)
     {
         *(int*)_Dest = 0;
         InitString(_Dest);
-        bqn(_Dest, StringData(_Src), StringSize(_Src));
+        AssignString(_Dest, StringData(_Src), StringSize(_Src));
     }
 
-    internal static void bsf()
+    internal static void StringOutOfRange()
     {
         throw new ArgumentOutOfRangeException(null, "invalid string position");
     }
 
-    internal static void bsh()
+    internal static void WideStringOutOfRange()
     {
         throw new ArgumentOutOfRangeException(null, "invalid wstring position");
     }
 
     /// <summary>The iterator's raw pointer, after its proxy and next link.</summary>
-    internal static sbyte* brs(std.lq* iterator)
+    internal static sbyte* UnwrapIterator(std.lq* iterator)
     {
         return (sbyte*)*(int*)((byte*)iterator + 8);
     }
 
     /// <summary>push_back for the vector of strings.</summary>
-    internal static void bon(std.wl* vector, std.hw* _Val)
+    internal static void VectorPushBack(std.wl* vector, std.hw* _Val)
     {
         std.hw* first = (std.hw*)*(int*)((byte*)vector + 4);
         std.hw* last = (std.hw*)*(int*)((byte*)vector + 8);
         if (HasUnusedCapacity(vector))
         {
-            cdr(last, _Val);
+            InitString(last, _Val);
             *(int*)((byte*)vector + 8) = (int)(last + 1);
             return;
         }
@@ -122,7 +121,7 @@ internal unsafe partial class Module1
         uint oldCapacity = VectorCapacity(vector);
         uint capacity = CalculateGrowth(vector, size + 1u);
         std.hw* storage = Allocate((std.wo*)vector, capacity);
-        cdr(storage + size, _Val);
+        InitString(storage + size, _Val);
         MoveRange(vector, first, last, storage);
         if (AllocationSize(oldCapacity) >= 4096u)
             free(((void**)first)[-1]);
@@ -134,7 +133,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Moves strings into raw storage, leaving each source empty.</summary>
-    internal static void bth(std.hw* _First, std.hw* _Last, std.hw* _Dest, std.wo* allocator)
+    internal static void UninitializedMove(std.hw* _First, std.hw* _Last, std.hw* _Dest, std.wo* allocator)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
@@ -145,7 +144,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Destroys strings, freeing the text of those on the heap.</summary>
-    internal static void btg(std.hw* _First, std.hw* _Last, std.wo* allocator)
+    internal static void DestroyRange(std.hw* _First, std.hw* _Last, std.wo* allocator)
     {
         for (; _First != _Last; _First++)
         {
@@ -158,7 +157,7 @@ internal unsafe partial class Module1
     /// A large block, aligned to 32 bytes, with its own address kept just below. A size that leaves
     /// no room for that cannot be allocated.
     /// </summary>
-    internal static void* blu(uint _Bytes)
+    internal static void* AllocateAligned(uint _Bytes)
     {
         uint block = _Bytes + 31u + (uint)sizeof(void*);
         if (block <= _Bytes)
@@ -169,42 +168,42 @@ internal unsafe partial class Module1
         return aligned;
     }
 
-    internal static sbyte* cch(std.js* buffer)
+    internal static sbyte* GetAreaStart(std.js* buffer)
     {
         return (sbyte*)*(int*)((byte*)buffer + 4);
     }
 
-    internal static sbyte* ccg(std.js* buffer)
+    internal static sbyte* GetAreaNext(std.js* buffer)
     {
         return (sbyte*)*(int*)((byte*)buffer + 8);
     }
 
-    internal static sbyte* cce(std.js* buffer)
+    internal static sbyte* GetAreaEnd(std.js* buffer)
     {
         return (sbyte*)*(int*)((byte*)buffer + 12);
     }
 
-    internal static void ccm(std.js* buffer, sbyte* _First, sbyte* _Next, sbyte* _Last)
+    internal static void SetGetArea(std.js* buffer, sbyte* _First, sbyte* _Next, sbyte* _Last)
     {
         *(int*)((byte*)buffer + 4) = (int)_First;
         *(int*)((byte*)buffer + 8) = (int)_Next;
         *(int*)((byte*)buffer + 12) = (int)_Last;
     }
 
-    internal static void ccc(std.js* buffer)
+    internal static void StepGetAreaBack(std.js* buffer)
     {
         *(int*)((byte*)buffer + 8) -= 1;
     }
 
     /// <summary>Empties the get and put areas.</summary>
-    internal static void ccl(std.js* buffer)
+    internal static void ClearAreas(std.js* buffer)
     {
         for (int offset = 4; offset < 28; offset += 4)
             *(int*)((byte*)buffer + offset) = 0;
     }
 
     /// <summary>The char-to-char codecvt facet, the same in every locale: it never converts.</summary>
-    internal static std.jf* bsv(std.locale* _Loc)
+    internal static std.jf* GetCodecvt(std.locale* _Loc)
     {
         if (charCodecvt == null)
         {
@@ -216,21 +215,21 @@ internal unsafe partial class Module1
     }
 
     /// <summary>always_noconv, kept at 4.</summary>
-    internal static bool cbs(std.codecvt_base* codecvt)
+    internal static bool AlwaysNoconv(std.codecvt_base* codecvt)
     {
         return *(int*)((byte*)codecvt + 4) != 0;
     }
 
     /// <summary>Attaches the FILE with empty areas and no converter.</summary>
-    internal static void bqy(std.wm* buffer, _iobuf* _File, std.wm._Initfl _Which)
+    internal static void AttachFile(std.wm* buffer, _iobuf* _File, std.wm._Initfl _Which)
     {
-        ccl((std.js*)buffer);
+        ClearAreas((std.js*)buffer);
         *(int*)((byte*)buffer + 56) = 0;
         *(int*)((byte*)buffer + 76) = (int)_File;
     }
 
     /// <summary>getline: reads the stream buffer's FILE up to the delimiter or its end.</summary>
-    internal static std.jr* cek(std.jr* _Istr, std.hw* _Str, sbyte _Delim)
+    internal static std.jr* GetLine(std.jr* _Istr, std.hw* _Str, sbyte _Delim)
     {
         std.wm* buffer = (std.wm*)*(int*)((byte*)_Istr + 4);
         _iobuf* file = buffer == null ? null : (_iobuf*)*(int*)((byte*)buffer + 76);
@@ -243,7 +242,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The sentry's teardown unlocks its stream's buffer.</summary>
-    internal static void buj(std.jr._Sentry_base* sentry)
+    internal static void DestroySentryBase(std.jr._Sentry_base* sentry)
     {
         std.wm* buffer = (std.wm*)*(int*)((byte*)*(int*)sentry + 4);
         if (buffer != null)
@@ -251,7 +250,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The file stream's destructor closes its buffer's FILE.</summary>
-    internal static void boy(std.wk* stream)
+    internal static void DestroyFileStream(std.wk* stream)
     {
         std.wm* buffer = (std.wm*)*(int*)((byte*)stream + 4);
         if (buffer == null || *(int*)((byte*)buffer + 76) == 0)
@@ -261,7 +260,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The stream base's destructor lets go of its buffer.</summary>
-    internal static void cbw(std.jt* stream)
+    internal static void DestroyIos(std.jt* stream)
     {
         *(int*)((byte*)stream + 4) = 0;
     }

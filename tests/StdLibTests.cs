@@ -95,21 +95,22 @@ public unsafe class StdLibTests
         sbyte* text = (sbyte*)memory + 100;
         text[0] = (sbyte)'a';
         text[1] = (sbyte)'b';
-        Module1.ccm(stream, text, text + 2, text + 2);
+        Module1.SetGetArea(stream, text, text + 2, text + 2);
         Assert.Equal(-1, Module1.PutBack(buffer, 'x'));
         Assert.Equal('b', Module1.PutBack(buffer, 'b'));
         Assert.Equal(0, Module1.PutBack(buffer, -1));
-        Assert.True(Module1.ccg(stream) == text);
+        Assert.True(Module1.GetAreaNext(stream) == text);
 
         // A FILE and a converter are set, so the byte goes to the put-back area.
         *(int*)(memory + 76) = 1;
         *(int*)(memory + 56) = 1;
         Assert.Equal('x', Module1.PutBack(buffer, 'x'));
         Assert.Equal((sbyte)'x', *(sbyte*)(memory + 60));
-        Assert.True(Module1.cch(stream) == memory + 60 && Module1.cce(stream) == memory + 61);
+        Assert.True(Module1.GetAreaStart(stream) == memory + 60 && Module1.GetAreaEnd(stream) == memory + 61);
         Assert.Equal(-1, Module1.PutBack(buffer, 'y'));
         Module1.SetPutbackBuffer(buffer);
         Module1.RestoreBuffer(buffer);
-        Assert.True(Module1.cch(stream) == text && Module1.ccg(stream) == text && Module1.cce(stream) == text + 2);
+        Assert.True(Module1.GetAreaStart(stream) == text && Module1.GetAreaNext(stream) == text
+            && Module1.GetAreaEnd(stream) == text + 2);
     }
 }
