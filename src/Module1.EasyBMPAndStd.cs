@@ -248,7 +248,7 @@ internal partial class Module1
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static unsafe bool IsSentryOk(std.jq.sentry* sentry)
+	internal static unsafe bool IsSentryOk(std.ostream.sentry* sentry)
 	{
 		// The byte at offset 4 holds the sentry's ok flag.
 		return *((byte*)sentry + 4) != 0;
@@ -396,14 +396,14 @@ internal partial class Module1
 		return true;
 	}
 
-	internal static unsafe void DestroyMember(std.wk* owner)
+	internal static unsafe void DestroyMember(std.ifstream* owner)
 	{
-		std.wk* member;
+		std.ifstream* member;
 
-		member = (std.wk*)((byte*)owner + 112);
+		member = (std.ifstream*)((byte*)owner + 112);
 
 		DestroyFileStream(member);
-		DestroyIos((std.jt*)member);
+		DestroyIos((std.ios*)member);
 	}
 
 	/// <summary>
@@ -437,7 +437,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe void InsertValue(std.wl* list, std.hw* _Val)
+	internal static unsafe void InsertValue(std.vector* list, std.@string* _Val)
 	{
 		VectorPushBack(list, _Val);
 	}
@@ -446,7 +446,7 @@ internal partial class Module1
 	/// The capacity at offset 24 decides where the text lives. Below 8 it is inline at offset 4 (7
 	/// chars plus terminator). From 8 up, offset 4 holds a heap pointer.
 	/// </summary>
-	internal static unsafe char* WideStringData(std.im* str)
+	internal static unsafe char* WideStringData(std.wstring* str)
 	{
 		char* data;
 
@@ -459,7 +459,7 @@ internal partial class Module1
 	/// <summary>
 	/// Same rule for narrow strings, with a 16-byte inline buffer (15 chars plus terminator).
 	/// </summary>
-	internal static unsafe sbyte* StringData(std.hw* str)
+	internal static unsafe sbyte* StringData(std.@string* str)
 	{
 		sbyte* data;
 
@@ -469,7 +469,7 @@ internal partial class Module1
 		return data;
 	}
 
-	internal static unsafe void ClearString(std.hw* str)
+	internal static unsafe void ClearString(std.@string* str)
 	{
 		SetStringSize(str, 0u);
 	}
@@ -478,9 +478,9 @@ internal partial class Module1
 	/// When AlwaysNoconv reports true, no converter is kept: offset 56 stays zero. PutBack reads a zero
 	/// there as leave to hand the byte straight back to the file.
 	/// </summary>
-	internal static unsafe void InitCodecvt(std.wm* buffer, std.locale* _Loc)
+	internal static unsafe void InitCodecvt(std.filebuf* buffer, std.locale* _Loc)
 	{
-		std.jf* codecvt;
+		std.codecvt* codecvt;
 
 		codecvt = GetCodecvt(_Loc);
 		if (AlwaysNoconv((std.codecvt_base*)codecvt))
@@ -489,7 +489,7 @@ internal partial class Module1
 			return;
 		}
 		*(int*)((byte*)buffer + 56) = (int)codecvt;
-		ClearAreas((std.js*)buffer);
+		ClearAreas((std.streambuf*)buffer);
 	}
 
 	/// <summary>
@@ -497,7 +497,7 @@ internal partial class Module1
 	/// anything else asks for mode 0 (full buffering). The result is null if there is no file or
 	/// setvbuf fails.
 	/// </summary>
-	internal static unsafe std.js* SetBuffer(std.wm* buffer, sbyte* _Buffer, long _Count)
+	internal static unsafe std.streambuf* SetBuffer(std.filebuf* buffer, sbyte* _Buffer, long _Count)
 	{
 		int n;
 		_iobuf* file = (_iobuf*)*(int*)((byte*)buffer + 76);
@@ -510,8 +510,8 @@ internal partial class Module1
 				n = 0;
 			if (setvbuf(file, _Buffer, n, (uint)_Count) == 0)
 			{
-				AttachFile(buffer, file, std.wm._Initfl._Openfl);
-				return (std.js*)buffer;
+				AttachFile(buffer, file, std.filebuf._Initfl._Openfl);
+				return (std.streambuf*)buffer;
 			}
 		}
 		return null;
@@ -523,9 +523,9 @@ internal partial class Module1
 	/// tried. Failing that, the byte goes into the one-byte area at offset 60 unless it is already
 	/// in use.
 	/// </summary>
-	internal static unsafe int PutBack(std.wm* buffer, int _Meta)
+	internal static unsafe int PutBack(std.filebuf* buffer, int _Meta)
 	{
-		std.js* stream = (std.js*)buffer;
+		std.streambuf* stream = (std.streambuf*)buffer;
 		int n;
 		_iobuf* file;
 		sbyte* putback;
@@ -559,7 +559,7 @@ internal partial class Module1
 		return -1;
 	}
 
-	internal static unsafe void UnlockFile(std.wm* buffer)
+	internal static unsafe void UnlockFile(std.filebuf* buffer)
 	{
 		_iobuf* file;
 
@@ -568,7 +568,7 @@ internal partial class Module1
 			_unlock_file(file);
 	}
 
-	internal static unsafe void LockFile(std.wm* buffer)
+	internal static unsafe void LockFile(std.filebuf* buffer)
 	{
 		_iobuf* file;
 
@@ -577,19 +577,19 @@ internal partial class Module1
 			_lock_file(file);
 	}
 
-	internal static unsafe std.hw** GetLast(std.wn* vector)
+	internal static unsafe std.@string** GetLast(std._Vector_alloc* vector)
 	{
-		return (std.hw**)((byte*)vector + 8);
+		return (std.@string**)((byte*)vector + 8);
 	}
 
-	internal static unsafe std.hw** GetFirst(std.wn* vector)
+	internal static unsafe std.@string** GetFirst(std._Vector_alloc* vector)
 	{
-		return (std.hw**)((byte*)vector + 4);
+		return (std.@string**)((byte*)vector + 4);
 	}
 
-	internal static unsafe std.wo* GetAllocator(std.wn* vector)
+	internal static unsafe std.allocator* GetAllocator(std._Vector_alloc* vector)
 	{
-		return (std.wo*)vector;
+		return (std.allocator*)vector;
 	}
 
 	/// <summary>
@@ -597,7 +597,7 @@ internal partial class Module1
 	/// becomes 15 unless more is requested. If growing by half would pass the maximum of 153391689
 	/// (about 4294967295 / 28), the requested size is returned.
 	/// </summary>
-	internal static unsafe uint CalculateGrowth(std.wl* vector, uint _Newsize)
+	internal static unsafe uint CalculateGrowth(std.vector* vector, uint _Newsize)
 	{
 		uint i, j;
 
@@ -611,23 +611,23 @@ internal partial class Module1
 		return j;
 	}
 
-	internal static unsafe void MoveRange(std.wl* vector, std.hw* _First, std.hw* _Last, std.hw* _Dest)
+	internal static unsafe void MoveRange(std.vector* vector, std.@string* _First, std.@string* _Last, std.@string* _Dest)
 	{
-		UninitializedMove(_First, _Last, _Dest, (std.wo*)vector);
+		UninitializedMove(_First, _Last, _Dest, (std.allocator*)vector);
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static unsafe bool HasUnusedCapacity(std.wl* vector)
+	internal static unsafe bool HasUnusedCapacity(std.vector* vector)
 	{
 		return *(int*)((byte*)vector + 12) != *(int*)((byte*)vector + 8);
 	}
 
-	internal static unsafe uint MaxSize(std.wl* vector)
+	internal static unsafe uint MaxSize(std.vector* vector)
 	{
 		return 153391689u;
 	}
 
-	internal static unsafe uint VectorSize(std.wl* vector)
+	internal static unsafe uint VectorSize(std.vector* vector)
 	{
 		return (uint)((*(int*)((byte*)vector + 8) - *(int*)((byte*)vector + 4)) / 28);
 	}
@@ -636,7 +636,7 @@ internal partial class Module1
 	/// A count above the maximum gives a size of uint.MaxValue instead of a wrapped product. Sizes
 	/// of 4096 bytes and up go through AllocateAligned, smaller ones through new. Zero gives null.
 	/// </summary>
-	internal static unsafe std.hw* Allocate(std.wo* allocator, uint _Count)
+	internal static unsafe std.@string* Allocate(std.allocator* allocator, uint _Count)
 	{
 		uint i;
 		void* p;
@@ -650,10 +650,10 @@ internal partial class Module1
 			p = @new(i);
 		else
 			p = null;
-		return (std.hw*)p;
+		return (std.@string*)p;
 	}
 
-	internal static unsafe char* WideStringData(std.lt* str)
+	internal static unsafe char* WideStringData(std._Wstring_val* str)
 	{
 		char* data;
 
@@ -663,12 +663,12 @@ internal partial class Module1
 		return data;
 	}
 
-	internal static unsafe sbyte* UnwrapIterator(std.ln* iterator)
+	internal static unsafe sbyte* UnwrapIterator(std._String_iterator* iterator)
 	{
-		return UnwrapIterator((std.lq*)iterator);
+		return UnwrapIterator((std._String_const_iterator*)iterator);
 	}
 
-	internal static unsafe void InitWideString(std.im* str)
+	internal static unsafe void InitWideString(std.wstring* str)
 	{
 		*(int*)((byte*)str + 20) = 0;
 		*(int*)((byte*)str + 24) = 7;
@@ -679,7 +679,7 @@ internal partial class Module1
 	/// An empty string has size 0, capacity 15 (so the inline buffer is used) and a terminator at
 	/// offset 4.
 	/// </summary>
-	internal static unsafe void InitString(std.hw* str)
+	internal static unsafe void InitString(std.@string* str)
 	{
 		*(int*)((byte*)str + 20) = 0;
 		*(int*)((byte*)str + 24) = 15;
@@ -690,7 +690,7 @@ internal partial class Module1
 	/// Writes the terminator at the new size. The caller must keep the size no larger than the
 	/// capacity.
 	/// </summary>
-	internal static unsafe void SetStringSize(std.hw* str, uint _Newsize)
+	internal static unsafe void SetStringSize(std.@string* str, uint _Newsize)
 	{
 		sbyte* data;
 
@@ -701,7 +701,7 @@ internal partial class Module1
 		data[(int)_Newsize] = 0;
 	}
 
-	internal static unsafe uint StringSize(std.hw* str)
+	internal static unsafe uint StringSize(std.@string* str)
 	{
 		return (uint)(*(int*)((byte*)str + 20));
 	}
@@ -709,7 +709,7 @@ internal partial class Module1
 	/// <summary>
 	/// Counts bytes up to the first zero byte. An empty source gives a length of 0.
 	/// </summary>
-	internal static unsafe std.hw* AssignString(std.hw* str, sbyte* _Ptr)
+	internal static unsafe std.@string* AssignString(std.@string* str, sbyte* _Ptr)
 	{
 		sbyte* end;
 		int n;
@@ -725,7 +725,7 @@ internal partial class Module1
 		return AssignString(str, _Ptr, (uint)n);
 	}
 
-	internal static unsafe std.hw* AppendChar(std.hw* str, sbyte _Ch)
+	internal static unsafe std.@string* AppendChar(std.@string* str, sbyte _Ch)
 	{
 		StringPushBack(str, _Ch);
 		return str;
@@ -735,9 +735,9 @@ internal partial class Module1
 	/// The current get pointers are saved at 80 and 84 only when the get area is not yet the
 	/// putback byte. A second call therefore cannot overwrite them with the putback address.
 	/// </summary>
-	internal static unsafe void SetPutbackBuffer(std.wm* buffer)
+	internal static unsafe void SetPutbackBuffer(std.filebuf* buffer)
 	{
-		std.js* stream = (std.js*)buffer;
+		std.streambuf* stream = (std.streambuf*)buffer;
 		sbyte* putback;
 
 		putback = (sbyte*)((byte*)buffer + 60);
@@ -752,9 +752,9 @@ internal partial class Module1
 	/// <summary>
 	/// Only switches back when the get area is the putback byte at offset 60.
 	/// </summary>
-	internal static unsafe void RestoreBuffer(std.wm* buffer)
+	internal static unsafe void RestoreBuffer(std.filebuf* buffer)
 	{
-		std.js* stream = (std.js*)buffer;
+		std.streambuf* stream = (std.streambuf*)buffer;
 		sbyte* saved;
 
 		if ((byte*)GetAreaStart(stream) == (byte*)buffer + 60)
@@ -764,7 +764,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void SetCodecvt(std.wm* buffer, std.jf* _Newpcvt)
+	internal static unsafe void SetCodecvt(std.filebuf* buffer, std.codecvt* _Newpcvt)
 	{
 		if (AlwaysNoconv((std.codecvt_base*)_Newpcvt))
 		{
@@ -772,73 +772,73 @@ internal partial class Module1
 			return;
 		}
 		*(int*)((byte*)buffer + 56) = (int)_Newpcvt;
-		ClearAreas((std.js*)buffer);
+		ClearAreas((std.streambuf*)buffer);
 	}
 
 	/// <summary>
 	/// The sum of the 64-bit values at offsets 8 and 0.
 	/// </summary>
-	internal static unsafe long PositionToOffset(std.mb* position)
+	internal static unsafe long PositionToOffset(std.streampos* position)
 	{
 		return *(long*)((byte*)position + 8) + *(long*)position;
 	}
 
-	internal static unsafe long FilePosition(std.mb* position)
+	internal static unsafe long FilePosition(std.streampos* position)
 	{
 		return *(long*)((byte*)position + 8);
 	}
 
-	internal static unsafe void OrphanAll(std.wp* container)
+	internal static unsafe void OrphanAll(std._Compressed_pair* container)
 	{
 		OrphanAll((std._Container_base12*)container);
 	}
 
-	internal static unsafe void OrphanAll(std.wq* container)
+	internal static unsafe void OrphanAll(std._Vector_val* container)
 	{
 		OrphanAll((std._Container_base12*)container);
 	}
 
-	internal static unsafe std.wo* GetAllocator(std.wp* container)
+	internal static unsafe std.allocator* GetAllocator(std._Compressed_pair* container)
 	{
-		return (std.wo*)container;
+		return (std.allocator*)container;
 	}
 
-	internal static unsafe uint MaxSize(std.wo* allocator)
+	internal static unsafe uint MaxSize(std.allocator* allocator)
 	{
 		return 153391689u;
 	}
 
-	internal static unsafe std.hw** GetEnd(std.wn* vector)
+	internal static unsafe std.@string** GetEnd(std._Vector_alloc* vector)
 	{
-		return (std.hw**)((byte*)vector + 12);
+		return (std.@string**)((byte*)vector + 12);
 	}
 
-	internal static unsafe std.hw** GetEndRef(std.wn* vector)
+	internal static unsafe std.@string** GetEndRef(std._Vector_alloc* vector)
 	{
-		return (std.hw**)((byte*)vector + 12);
+		return (std.@string**)((byte*)vector + 12);
 	}
 
-	internal static unsafe std.hw** GetLastRef(std.wn* vector)
+	internal static unsafe std.@string** GetLastRef(std._Vector_alloc* vector)
 	{
-		return (std.hw**)((byte*)vector + 8);
+		return (std.@string**)((byte*)vector + 8);
 	}
 
-	internal static unsafe std.hw** GetFirstRef(std.wn* vector)
+	internal static unsafe std.@string** GetFirstRef(std._Vector_alloc* vector)
 	{
-		return (std.hw**)((byte*)vector + 4);
+		return (std.@string**)((byte*)vector + 4);
 	}
 
-	internal static unsafe std.wq* GetValues(std.wn* vector)
+	internal static unsafe std._Vector_val* GetValues(std._Vector_alloc* vector)
 	{
-		return (std.wq*)vector;
+		return (std._Vector_val*)vector;
 	}
 
-	internal static unsafe std.wo* GetAllocatorRef(std.wn* vector)
+	internal static unsafe std.allocator* GetAllocatorRef(std._Vector_alloc* vector)
 	{
-		return (std.wo*)vector;
+		return (std.allocator*)vector;
 	}
 
-	internal static unsafe void OrphanAll(std.wn* vector)
+	internal static unsafe void OrphanAll(std._Vector_alloc* vector)
 	{
 		OrphanAll((std._Container_base12*)vector);
 	}
@@ -846,24 +846,24 @@ internal partial class Module1
 	/// <summary>
 	/// Iterators are orphaned before the proxy is freed, and the pointer is cleared afterwards.
 	/// </summary>
-	internal static unsafe void FreeProxy(std.wn* vector)
+	internal static unsafe void FreeProxy(std._Vector_alloc* vector)
 	{
 		OrphanAll((std._Container_base12*)vector);
 		delete((void*)*(int*)vector, (void*)8u);
 		*(int*)vector = 0;
 	}
 
-	internal static unsafe void DestroyRange(std.wl* vector, std.hw* _First, std.hw* _Last)
+	internal static unsafe void DestroyRange(std.vector* vector, std.@string* _First, std.@string* _Last)
 	{
-		DestroyRange(_First, _Last, (std.wo*)vector);
+		DestroyRange(_First, _Last, (std.allocator*)vector);
 	}
 
-	internal static unsafe void MoveRange(std.wl* vector, std.hw* _First, std.hw* _Last, std.hw* _Dest, std.et tag)
+	internal static unsafe void MoveRange(std.vector* vector, std.@string* _First, std.@string* _Last, std.@string* _Dest, std.et tag)
 	{
-		UninitializedMove(_First, _Last, _Dest, (std.wo*)vector);
+		UninitializedMove(_First, _Last, _Dest, (std.allocator*)vector);
 	}
 
-	internal static unsafe uint VectorCapacity(std.wl* vector)
+	internal static unsafe uint VectorCapacity(std.vector* vector)
 	{
 		return (uint)((*(int*)((byte*)vector + 12) - *(int*)((byte*)vector + 4)) / 28);
 	}
@@ -871,7 +871,7 @@ internal partial class Module1
 	/// <summary>
 	/// An offset equal to the size is allowed; only a larger offset calls StringOutOfRange.
 	/// </summary>
-	internal static unsafe void CheckOffset(std.lw* str, uint _Off)
+	internal static unsafe void CheckOffset(std._String_val* str, uint _Off)
 	{
 		if ((uint)(*(int*)((byte*)str + 20)) < _Off)
 			StringOutOfRange();
@@ -885,7 +885,7 @@ internal partial class Module1
 	/// <summary>
 	/// Truncates to _Off. An _Off beyond the size calls StringOutOfRange before any change.
 	/// </summary>
-	internal static unsafe std.hw* EraseFrom(std.hw* str, uint _Off)
+	internal static unsafe std.@string* EraseFrom(std.@string* str, uint _Off)
 	{
 		if ((uint)(*(int*)((byte*)str + 20)) < _Off)
 			StringOutOfRange();
@@ -898,54 +898,54 @@ internal partial class Module1
 		return (char*)memmove((void*)_First1, (void*)_First2, _Count << 1);
 	}
 
-	internal static unsafe std.wq* GetValues(std.wp* container)
+	internal static unsafe std._Vector_val* GetValues(std._Compressed_pair* container)
 	{
-		return (std.wq*)container;
+		return (std._Vector_val*)container;
 	}
 
-	internal static unsafe std.wo* GetAllocatorRef(std.wp* container)
+	internal static unsafe std.allocator* GetAllocatorRef(std._Compressed_pair* container)
 	{
-		return (std.wo*)container;
+		return (std.allocator*)container;
 	}
 
-	internal static unsafe std.wq* GetValuesRef(std.wn* vector)
+	internal static unsafe std._Vector_val* GetValuesRef(std._Vector_alloc* vector)
 	{
-		return (std.wq*)vector;
+		return (std._Vector_val*)vector;
 	}
 
-	internal static unsafe std._Container_proxy** GetProxy(std.wn* vector)
+	internal static unsafe std._Container_proxy** GetProxy(std._Vector_alloc* vector)
 	{
 		return (std._Container_proxy**)vector;
 	}
 
-	internal static unsafe void CheckOffset(std.lt* str, uint _Off)
+	internal static unsafe void CheckOffset(std._Wstring_val* str, uint _Off)
 	{
 		if ((uint)(*(int*)((byte*)str + 20)) < _Off)
 			WideStringOutOfRange();
 	}
 
-	internal static unsafe std.wq* GetValuesRef(std.wp* container)
+	internal static unsafe std._Vector_val* GetValuesRef(std._Compressed_pair* container)
 	{
-		return (std.wq*)container;
+		return (std._Vector_val*)container;
 	}
 
-	internal static unsafe std.jr* ReadLine(std.jr* _Istr, std.hw* _Str, sbyte _Delim)
+	internal static unsafe std.istream* ReadLine(std.istream* _Istr, std.@string* _Str, sbyte _Delim)
 	{
 		return GetLine(_Istr, _Str, _Delim);
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static unsafe bool AreNotEqual(std.hw* _Left, std.hw* _Right)
+	internal static unsafe bool AreNotEqual(std.@string* _Left, std.@string* _Right)
 	{
 		return !StringEquals(_Left, _Right);
 	}
 
-	internal static unsafe std.hw* ForwardString(std.hw* _Arg)
+	internal static unsafe std.@string* ForwardString(std.@string* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal static unsafe std.hw* UnfancyString(std.hw* _Ptr)
+	internal static unsafe std.@string* UnfancyString(std.@string* _Ptr)
 	{
 		return _Ptr;
 	}
@@ -960,7 +960,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal static unsafe std.hw* MoveString(std.hw* _Arg)
+	internal static unsafe std.@string* MoveString(std.@string* _Arg)
 	{
 		return _Arg;
 	}
@@ -983,12 +983,12 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal static unsafe std.mp* ProxyFor(std.mp* proxy, std.wo* allocator)
+	internal static unsafe std.mp* ProxyFor(std.mp* proxy, std.allocator* allocator)
 	{
 		return proxy;
 	}
 
-	internal static unsafe std.wq* ForwardValues(std.wq* _Val)
+	internal static unsafe std._Vector_val* ForwardValues(std._Vector_val* _Val)
 	{
 		return _Val;
 	}
@@ -998,7 +998,7 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal static unsafe std.wo* ForwardAllocator(std.wo* allocator)
+	internal static unsafe std.allocator* ForwardAllocator(std.allocator* allocator)
 	{
 		return allocator;
 	}
@@ -1013,7 +1013,7 @@ internal partial class Module1
 		return iterator;
 	}
 
-	internal static unsafe std._Iterator_base12** GetFirstIterator(std.wn* vector)
+	internal static unsafe std._Iterator_base12** GetFirstIterator(std._Vector_alloc* vector)
 	{
 		uint i;
 		int n;
@@ -1025,18 +1025,18 @@ internal partial class Module1
 		return (std._Iterator_base12**)n;
 	}
 
-	internal static unsafe std.jr* ForwardStream(std.jr* _Arg)
+	internal static unsafe std.istream* ForwardStream(std.istream* _Arg)
 	{
 		return _Arg;
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static unsafe bool AreEqual(std.hw* _Left, std.hw* _Right)
+	internal static unsafe bool AreEqual(std.@string* _Left, std.@string* _Right)
 	{
 		return StringEquals(_Left, _Right);
 	}
 
-	internal static unsafe std.hw* CopySource(std.hw* _Src)
+	internal static unsafe std.@string* CopySource(std.@string* _Src)
 	{
 		return _Src;
 	}
@@ -1046,19 +1046,19 @@ internal partial class Module1
 		return unused;
 	}
 
-	internal static unsafe std.hw** StorePointer(std.hw** _Dest, std.hw* _Src)
+	internal static unsafe std.@string** StorePointer(std.@string** _Dest, std.@string* _Src)
 	{
 		*(int*)_Dest = (int)_Src;
 		return _Dest;
 	}
 
-	internal static unsafe void DestroySentry(std.jr.sentry* sentry)
+	internal static unsafe void DestroySentry(std.istream.sentry* sentry)
 	{
-		DestroySentryBase((std.jr._Sentry_base*)sentry);
+		DestroySentryBase((std.istream._Sentry_base*)sentry);
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static unsafe bool IsSentryOk(std.jr.sentry* sentry)
+	internal static unsafe bool IsSentryOk(std.istream.sentry* sentry)
 	{
 		return *((byte*)sentry + 4) != 0;
 	}
@@ -1067,7 +1067,7 @@ internal partial class Module1
 	/// The sizes are compared first, so the byte loop only runs on equal lengths.
 	/// </summary>
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static unsafe bool StringEquals(std.hw* str, std.hw* _Right)
+	internal static unsafe bool StringEquals(std.@string* str, std.@string* _Right)
 	{
 		sbyte* rightData;
 		sbyte* leftData;
@@ -1086,7 +1086,7 @@ internal partial class Module1
 		return _Src;
 	}
 
-	internal static unsafe sbyte* IteratorPointer(std.ln* _Iter)
+	internal static unsafe sbyte* IteratorPointer(std._String_iterator* _Iter)
 	{
 		return (sbyte*)*(int*)((byte*)_Iter + 8);
 	}
@@ -1096,7 +1096,7 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal static unsafe void ConstructString(std.wo* allocator, std.hw* _Ptr, std.hw* source)
+	internal static unsafe void ConstructString(std.allocator* allocator, std.@string* _Ptr, std.@string* source)
 	{
 		InitString(_Ptr, source);
 	}
@@ -1114,7 +1114,7 @@ internal partial class Module1
 		return true;
 	}
 
-	internal static unsafe std.mm* PassIterator(std.im* str, std.mm* iterator)
+	internal static unsafe std.mm* PassIterator(std.wstring* str, std.mm* iterator)
 	{
 		return iterator;
 	}
@@ -1122,7 +1122,7 @@ internal partial class Module1
 	/// <summary>
 	/// The byte difference is halved because the elements are two-byte chars.
 	/// </summary>
-	internal static unsafe int IteratorDistance(std.lo* iterator, std.lo* _Right)
+	internal static unsafe int IteratorDistance(std._Wstring_const_iterator* iterator, std._Wstring_const_iterator* _Right)
 	{
 		CheckIteratorsCompatible(iterator, _Right);
 		return (*(int*)((byte*)iterator + 8) - *(int*)((byte*)_Right + 8)) >> 1;

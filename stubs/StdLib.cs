@@ -5,7 +5,7 @@ using System;
 
 internal unsafe partial class Module1
 {
-    private static std.jf* charCodecvt;
+    private static std.codecvt* charCodecvt;
 
     /// <summary>Orphans every iterator of the container's proxy.</summary>
     internal static void OrphanAll(std._Container_base12* container)
@@ -43,14 +43,14 @@ internal unsafe partial class Module1
             *(int*)left = (int)_Right;
     }
 
-    internal static void CheckIteratorsCompatible(std.lo* iterator, std.lo* _Right)
+    internal static void CheckIteratorsCompatible(std._Wstring_const_iterator* iterator, std._Wstring_const_iterator* _Right)
     {
         if (*(int*)iterator != *(int*)_Right)
             throw new InvalidOperationException("string iterators incompatible");
     }
 
     /// <summary>Moves the text to a heap buffer with room for _Capacity chars and a terminator.</summary>
-    private static void ReserveString(std.hw* str, uint _Capacity)
+    private static void ReserveString(std.@string* str, uint _Capacity)
     {
         uint capacity = (uint)*(int*)((byte*)str + 24);
         sbyte* data = (sbyte*)@new(_Capacity + 1u);
@@ -62,7 +62,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>assign(_Ptr, _Count).</summary>
-    internal static std.hw* AssignString(std.hw* str, sbyte* _Ptr, uint _Count)
+    internal static std.@string* AssignString(std.@string* str, sbyte* _Ptr, uint _Count)
     {
         if ((uint)*(int*)((byte*)str + 24) < _Count)
             ReserveString(str, _Count);
@@ -72,7 +72,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>push_back: a full string grows by half.</summary>
-    internal static void StringPushBack(std.hw* str, sbyte _Ch)
+    internal static void StringPushBack(std.@string* str, sbyte _Ch)
     {
         uint size = StringSize(str);
         uint capacity = (uint)*(int*)((byte*)str + 24);
@@ -83,7 +83,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Copy-constructs a string with no proxy.</summary>
-    internal static void InitString(std.hw* _Dest, std.hw* _Src)
+    internal static void InitString(std.@string* _Dest, std.@string* _Src)
     {
         *(int*)_Dest = 0;
         InitString(_Dest);
@@ -101,16 +101,16 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The iterator's raw pointer, after its proxy and next link.</summary>
-    internal static sbyte* UnwrapIterator(std.lq* iterator)
+    internal static sbyte* UnwrapIterator(std._String_const_iterator* iterator)
     {
         return (sbyte*)*(int*)((byte*)iterator + 8);
     }
 
     /// <summary>push_back for the vector of strings.</summary>
-    internal static void VectorPushBack(std.wl* vector, std.hw* _Val)
+    internal static void VectorPushBack(std.vector* vector, std.@string* _Val)
     {
-        std.hw* first = (std.hw*)*(int*)((byte*)vector + 4);
-        std.hw* last = (std.hw*)*(int*)((byte*)vector + 8);
+        std.@string* first = (std.@string*)*(int*)((byte*)vector + 4);
+        std.@string* last = (std.@string*)*(int*)((byte*)vector + 8);
         if (HasUnusedCapacity(vector))
         {
             InitString(last, _Val);
@@ -120,7 +120,7 @@ internal unsafe partial class Module1
         uint size = VectorSize(vector);
         uint oldCapacity = VectorCapacity(vector);
         uint capacity = CalculateGrowth(vector, size + 1u);
-        std.hw* storage = Allocate((std.wo*)vector, capacity);
+        std.@string* storage = Allocate((std.allocator*)vector, capacity);
         InitString(storage + size, _Val);
         MoveRange(vector, first, last, storage);
         if (AllocationSize(oldCapacity) >= 4096u)
@@ -133,7 +133,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Moves strings into raw storage, leaving each source empty.</summary>
-    internal static void UninitializedMove(std.hw* _First, std.hw* _Last, std.hw* _Dest, std.wo* allocator)
+    internal static void UninitializedMove(std.@string* _First, std.@string* _Last, std.@string* _Dest, std.allocator* allocator)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
@@ -144,7 +144,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Destroys strings, freeing the text of those on the heap.</summary>
-    internal static void DestroyRange(std.hw* _First, std.hw* _Last, std.wo* allocator)
+    internal static void DestroyRange(std.@string* _First, std.@string* _Last, std.allocator* allocator)
     {
         for (; _First != _Last; _First++)
         {
@@ -168,46 +168,46 @@ internal unsafe partial class Module1
         return aligned;
     }
 
-    internal static sbyte* GetAreaStart(std.js* buffer)
+    internal static sbyte* GetAreaStart(std.streambuf* buffer)
     {
         return (sbyte*)*(int*)((byte*)buffer + 4);
     }
 
-    internal static sbyte* GetAreaNext(std.js* buffer)
+    internal static sbyte* GetAreaNext(std.streambuf* buffer)
     {
         return (sbyte*)*(int*)((byte*)buffer + 8);
     }
 
-    internal static sbyte* GetAreaEnd(std.js* buffer)
+    internal static sbyte* GetAreaEnd(std.streambuf* buffer)
     {
         return (sbyte*)*(int*)((byte*)buffer + 12);
     }
 
-    internal static void SetGetArea(std.js* buffer, sbyte* _First, sbyte* _Next, sbyte* _Last)
+    internal static void SetGetArea(std.streambuf* buffer, sbyte* _First, sbyte* _Next, sbyte* _Last)
     {
         *(int*)((byte*)buffer + 4) = (int)_First;
         *(int*)((byte*)buffer + 8) = (int)_Next;
         *(int*)((byte*)buffer + 12) = (int)_Last;
     }
 
-    internal static void StepGetAreaBack(std.js* buffer)
+    internal static void StepGetAreaBack(std.streambuf* buffer)
     {
         *(int*)((byte*)buffer + 8) -= 1;
     }
 
     /// <summary>Empties the get and put areas.</summary>
-    internal static void ClearAreas(std.js* buffer)
+    internal static void ClearAreas(std.streambuf* buffer)
     {
         for (int offset = 4; offset < 28; offset += 4)
             *(int*)((byte*)buffer + offset) = 0;
     }
 
     /// <summary>The char-to-char codecvt facet, the same in every locale: it never converts.</summary>
-    internal static std.jf* GetCodecvt(std.locale* _Loc)
+    internal static std.codecvt* GetCodecvt(std.locale* _Loc)
     {
         if (charCodecvt == null)
         {
-            charCodecvt = (std.jf*)@new((uint)sizeof(std.jf));
+            charCodecvt = (std.codecvt*)@new((uint)sizeof(std.codecvt));
             *(int*)charCodecvt = 0;
             *(int*)((byte*)charCodecvt + 4) = 1;
         }
@@ -221,17 +221,17 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Attaches the FILE with empty areas and no converter.</summary>
-    internal static void AttachFile(std.wm* buffer, _iobuf* _File, std.wm._Initfl _Which)
+    internal static void AttachFile(std.filebuf* buffer, _iobuf* _File, std.filebuf._Initfl _Which)
     {
-        ClearAreas((std.js*)buffer);
+        ClearAreas((std.streambuf*)buffer);
         *(int*)((byte*)buffer + 56) = 0;
         *(int*)((byte*)buffer + 76) = (int)_File;
     }
 
     /// <summary>getline: reads the stream buffer's FILE up to the delimiter or its end.</summary>
-    internal static std.jr* GetLine(std.jr* _Istr, std.hw* _Str, sbyte _Delim)
+    internal static std.istream* GetLine(std.istream* _Istr, std.@string* _Str, sbyte _Delim)
     {
-        std.wm* buffer = (std.wm*)*(int*)((byte*)_Istr + 4);
+        std.filebuf* buffer = (std.filebuf*)*(int*)((byte*)_Istr + 4);
         _iobuf* file = buffer == null ? null : (_iobuf*)*(int*)((byte*)buffer + 76);
         sbyte ch;
 
@@ -242,17 +242,17 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The sentry's teardown unlocks its stream's buffer.</summary>
-    internal static void DestroySentryBase(std.jr._Sentry_base* sentry)
+    internal static void DestroySentryBase(std.istream._Sentry_base* sentry)
     {
-        std.wm* buffer = (std.wm*)*(int*)((byte*)*(int*)sentry + 4);
+        std.filebuf* buffer = (std.filebuf*)*(int*)((byte*)*(int*)sentry + 4);
         if (buffer != null)
             UnlockFile(buffer);
     }
 
     /// <summary>The file stream's destructor closes its buffer's FILE.</summary>
-    internal static void DestroyFileStream(std.wk* stream)
+    internal static void DestroyFileStream(std.ifstream* stream)
     {
-        std.wm* buffer = (std.wm*)*(int*)((byte*)stream + 4);
+        std.filebuf* buffer = (std.filebuf*)*(int*)((byte*)stream + 4);
         if (buffer == null || *(int*)((byte*)buffer + 76) == 0)
             return;
         fclose((_iobuf*)*(int*)((byte*)buffer + 76));
@@ -260,7 +260,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The stream base's destructor lets go of its buffer.</summary>
-    internal static void DestroyIos(std.jt* stream)
+    internal static void DestroyIos(std.ios* stream)
     {
         *(int*)((byte*)stream + 4) = 0;
     }

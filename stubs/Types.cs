@@ -103,55 +103,55 @@ namespace Gdiplus
 
 namespace std
 {
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Compressed_pair { }
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _Container_base12 { }
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _Container_proxy { }
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _Iterator_base12 { }
+    internal struct _String_const_iterator { }
+    internal struct _String_iterator { }
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct _String_val { }
     internal struct _Unused_parameter { }
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Vector_alloc { }
+    internal struct _Vector_val { }
+    internal struct _Wstring_const_iterator { }
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct _Wstring_val { }
+    internal struct allocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct codecvt { }
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct codecvt_base { }
     internal struct et { }
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct exception_ptr { }
-    /// <summary>A narrow string: proxy at 0, text at 4 (inline below capacity 16), size at 20, capacity at 24.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct hw { }
-    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct im { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct jf { }
-    internal struct jq
+    /// <summary>A file stream buffer: a stream buffer, its converter at 56, put-back byte at 60, FILE at 76, saved get area at 80 and 84.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 88)]
+    internal struct filebuf
     {
-        [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct sentry { }
+        internal enum _Initfl { _Newfl, _Openfl, _Closefl }
     }
+    /// <summary>An input file stream: its stream buffer at 4.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct ifstream { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct ios { }
     /// <summary>An input stream: its stream buffer at 4.</summary>
     [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct jr
+    internal struct istream
     {
         [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct sentry { }
         /// <summary>Its stream at 0.</summary>
         [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _Sentry_base { }
     }
-    /// <summary>A stream buffer: the get area's start, next and end at 4, 8 and 12, the put area's at 16, 20 and 24.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct js { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct jt { }
-    internal struct ln { }
-    internal struct lo { }
     internal struct locale { }
-    internal struct lq { }
-    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct lt { }
-    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct lw { }
     internal struct ly { }
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct lz { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct mb { }
     internal struct mm { }
     internal struct mp { }
-    /// <summary>An input file stream: its stream buffer at 4.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct wk { }
-    /// <summary>A vector of strings: proxy at 0, first at 4, last at 8, end of storage at 12.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct wl { }
-    /// <summary>A file stream buffer: a stream buffer, its converter at 56, put-back byte at 60, FILE at 76, saved get area at 80 and 84.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 88)]
-    internal struct wm
+    internal struct ostream
     {
-        internal enum _Initfl { _Newfl, _Openfl, _Closefl }
+        [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct sentry { }
     }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct wn { }
-    internal struct wo { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct wp { }
-    internal struct wq { }
+    /// <summary>A stream buffer: the get area's start, next and end at 4, 8 and 12, the put area's at 16, 20 and 24.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct streambuf { }
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct streampos { }
+    /// <summary>A narrow string: proxy at 0, text at 4 (inline below capacity 16), size at 20, capacity at 24.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct @string { }
+    /// <summary>A vector of strings: proxy at 0, first at 4, last at 8, end of storage at 12.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct vector { }
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct wstring { }
 }

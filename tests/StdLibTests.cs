@@ -30,34 +30,34 @@ public unsafe class StdLibTests
         byte* left = stackalloc byte[28];
         byte* right = stackalloc byte[28];
         sbyte* fishy = stackalloc sbyte[] { (sbyte)'f', (sbyte)'i', (sbyte)'s', (sbyte)'h', (sbyte)'y', 0 };
-        Module1.InitString((std.hw*)left);
-        Module1.AssignString((std.hw*)left, fishy + 5);
-        Assert.Equal(0u, Module1.StringSize((std.hw*)left));
-        Module1.AssignString((std.hw*)left, fishy);
-        Module1.AppendChar((std.hw*)left, (sbyte)'!');
-        Assert.Equal(6u, Module1.StringSize((std.hw*)left));
+        Module1.InitString((std.@string*)left);
+        Module1.AssignString((std.@string*)left, fishy + 5);
+        Assert.Equal(0u, Module1.StringSize((std.@string*)left));
+        Module1.AssignString((std.@string*)left, fishy);
+        Module1.AppendChar((std.@string*)left, (sbyte)'!');
+        Assert.Equal(6u, Module1.StringSize((std.@string*)left));
         Assert.Equal("fishy!\0", new string((sbyte*)left + 4, 0, 7));
 
-        Module1.InitString((std.hw*)right);
-        Module1.AssignString((std.hw*)right, fishy);
-        Assert.True(Module1.AreNotEqual((std.hw*)right, (std.hw*)left));
-        Module1.AppendChar((std.hw*)right, (sbyte)'?');
-        Assert.False(Module1.AreEqual((std.hw*)left, (std.hw*)right));
-        Module1.EraseFrom((std.hw*)right, 5u);
-        Module1.AppendChar((std.hw*)right, (sbyte)'!');
-        Assert.True(Module1.AreEqual((std.hw*)left, (std.hw*)right));
-        Assert.Throws<ArgumentOutOfRangeException>(() => Module1.EraseFrom((std.hw*)right, 7u));
-        Assert.Equal(6u, Module1.StringSize((std.hw*)right));
+        Module1.InitString((std.@string*)right);
+        Module1.AssignString((std.@string*)right, fishy);
+        Assert.True(Module1.AreNotEqual((std.@string*)right, (std.@string*)left));
+        Module1.AppendChar((std.@string*)right, (sbyte)'?');
+        Assert.False(Module1.AreEqual((std.@string*)left, (std.@string*)right));
+        Module1.EraseFrom((std.@string*)right, 5u);
+        Module1.AppendChar((std.@string*)right, (sbyte)'!');
+        Assert.True(Module1.AreEqual((std.@string*)left, (std.@string*)right));
+        Assert.Throws<ArgumentOutOfRangeException>(() => Module1.EraseFrom((std.@string*)right, 7u));
+        Assert.Equal(6u, Module1.StringSize((std.@string*)right));
     }
 
     [Fact]
     public void GrowthAndAllocationAtTheirLimits()
     {
         int* vector = stackalloc int[] { 0, 0, 0, 10 * 28 };
-        Assert.Equal(15u, Module1.CalculateGrowth((std.wl*)vector, 11u));
-        Assert.Equal(20u, Module1.CalculateGrowth((std.wl*)vector, 20u));
+        Assert.Equal(15u, Module1.CalculateGrowth((std.vector*)vector, 11u));
+        Assert.Equal(20u, Module1.CalculateGrowth((std.vector*)vector, 20u));
         vector[3] = 0;
-        Assert.Equal(1u, Module1.CalculateGrowth((std.wl*)vector, 1u));
+        Assert.Equal(1u, Module1.CalculateGrowth((std.vector*)vector, 1u));
 
         Assert.True(Module1.Allocate(null, 0u) == null);
         Assert.True(Module1.Allocate(null, 146u) != null);
@@ -90,8 +90,8 @@ public unsafe class StdLibTests
     public void PutBackStepsBackThenUsesItsOneByteAreaOnce()
     {
         byte* memory = Low(128);
-        std.wm* buffer = (std.wm*)memory;
-        std.js* stream = (std.js*)buffer;
+        std.filebuf* buffer = (std.filebuf*)memory;
+        std.streambuf* stream = (std.streambuf*)buffer;
         sbyte* text = (sbyte*)memory + 100;
         text[0] = (sbyte)'a';
         text[1] = (sbyte)'b';
