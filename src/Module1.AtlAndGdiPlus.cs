@@ -78,8 +78,7 @@ internal unsafe partial class Module1
         // Non-positive inputs pass through unchanged, so 0 stays 0 and an existing HRESULT is not
         // wrapped again; otherwise the low 16 bits go under 0x80070000, e.g. 5 becomes 0x80070005
         // and 534 becomes 0x80070216.
-        int v1 = (int)x <= 0 ? (int)x : unchecked((int)(x & 0xFFFF | 0x80070000));
-        return v1;
+        return (int)x <= 0 ? (int)x : unchecked((int)(x & 0xFFFF | 0x80070000));
     }
 
     internal static int GetObject(void* h, int cbBuffer, void* pv)
@@ -748,7 +747,7 @@ internal unsafe partial class Module1
     {
         // Only an image whose handle at offset 4 is set gets its bitmap deleted.
         if (*(void**)((byte*)image + 4) != null)
-            DeleteObject((void*)ImageDetach(image));
+            DeleteObject(ImageDetach(image));
     }
 
     internal static bool ImageInitGdiPlus()
@@ -758,12 +757,12 @@ internal unsafe partial class Module1
 
     internal static void ExceptionPtrDestroy(std.exception_ptr* exception)
     {
-        __ExceptionPtrDestroy((void*)exception);
+        __ExceptionPtrDestroy(exception);
     }
 
     internal static std.exception_ptr* ExceptionPtrCopy(std.exception_ptr* exception, std.exception_ptr* _Rhs)
     {
-        __ExceptionPtrCopy((void*)exception, (void*)_Rhs);
+        __ExceptionPtrCopy(exception, _Rhs);
         return exception;
     }
 

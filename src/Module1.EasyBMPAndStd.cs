@@ -150,7 +150,7 @@ internal partial class Module1
 			// already at EOF before we began -- a true EOF error
 			return false;
 		}
-		if ((int)fread((void*)buffer, (uint)size, (uint)number, fp) < number)
+		if ((int)fread(buffer, (uint)size, (uint)number, fp) < number)
 		{
 			return false;
 		}
@@ -269,7 +269,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe char* wmemmove(char* _S1, char* _S2, uint _N)
 	{
-		return (char*)memmove((void*)_S1, (void*)_S2, _N << 1);
+		return (char*)memmove(_S1, _S2, _N << 1);
 	}
 
 	internal static unsafe void delete(void* pointer, void* size)
@@ -300,7 +300,7 @@ internal partial class Module1
 
 	internal static unsafe sbyte* MoveChars(sbyte* _First1, sbyte* _First2, uint _Count)
 	{
-		return (sbyte*)memmove((void*)_First1, (void*)_First2, _Count);
+		return (sbyte*)memmove(_First1, _First2, _Count);
 	}
 
 	internal static unsafe sbyte ToChar(int* _Meta)
@@ -412,28 +412,26 @@ internal partial class Module1
 	[System.STAThread]
 	internal static int Main()
 	{
-		bool h;
-		Forms.Form1 form = null;
-		Forms.Form1 created;
+		bool runReturned;
+		Forms.Form1 form;
 
 		System.Windows.Forms.Application.EnableVisualStyles();
 		System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-		created = new Forms.Form1();
-		// h records whether Run returned normally. If Run throws, the finally block disposes the
-		// form; otherwise it is disposed after the block. Either way the form is disposed once.
-		h = false;
+		form = new Forms.Form1();
+		// runReturned records whether Run returned normally. If Run throws, the finally block disposes
+		// the form; otherwise it is disposed after the block. Either way the form is disposed once.
+		runReturned = false;
 		try
 		{
-			form = created;
 			System.Windows.Forms.Application.Run(form);
-			h = true;
+			runReturned = true;
 		}
 		finally
 		{
-			if (!h)
-				((System.IDisposable)form).Dispose();
+			if (!runReturned)
+				form.Dispose();
 		}
-		((System.IDisposable)form).Dispose();
+		form.Dispose();
 		return 0;
 	}
 
@@ -530,8 +528,8 @@ internal partial class Module1
 		_iobuf* file;
 		sbyte* putback;
 
-		if (GetAreaNext(stream) != null && (ulong)GetAreaStart(stream) < (ulong)GetAreaNext(stream)
-			&& (-1 == _Meta || (byte)(*(sbyte*)((byte*)GetAreaNext(stream) - 1)) == _Meta))
+		if (GetAreaNext(stream) != null && GetAreaStart(stream) < GetAreaNext(stream)
+			&& (-1 == _Meta || (byte)GetAreaNext(stream)[-1] == _Meta))
 		{
 			StepGetAreaBack(stream);
 			n = _Meta;
@@ -549,7 +547,7 @@ internal partial class Module1
 					return _Meta;
 			}
 			putback = (sbyte*)((byte*)buffer + 60);
-			if ((byte*)GetAreaNext(stream) != (byte*)putback)
+			if (GetAreaNext(stream) != putback)
 			{
 				*putback = (sbyte)_Meta;
 				SetPutbackBuffer(buffer);
@@ -741,7 +739,7 @@ internal partial class Module1
 		sbyte* putback;
 
 		putback = (sbyte*)((byte*)buffer + 60);
-		if ((byte*)GetAreaStart(stream) != (byte*)putback)
+		if (GetAreaStart(stream) != putback)
 		{
 			*(int*)((byte*)buffer + 80) = (int)GetAreaStart(stream);
 			*(int*)((byte*)buffer + 84) = (int)GetAreaEnd(stream);
@@ -895,7 +893,7 @@ internal partial class Module1
 
 	internal static unsafe char* MoveWideChars(char* _First1, char* _First2, uint _Count)
 	{
-		return (char*)memmove((void*)_First1, (void*)_First2, _Count << 1);
+		return (char*)memmove(_First1, _First2, _Count << 1);
 	}
 
 	internal static unsafe std._Vector_val* GetValues(std._Compressed_pair* container)
