@@ -497,16 +497,16 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe std.streambuf* SetBuffer(std.filebuf* buffer, sbyte* _Buffer, long _Count)
 	{
-		int n;
+		int mode;
 		_iobuf* file = (_iobuf*)*(int*)((byte*)buffer + 76);
 
 		if (file != null)
 		{
 			if (_Buffer == null && _Count == 0L)
-				n = 4;
+				mode = 4;
 			else
-				n = 0;
-			if (setvbuf(file, _Buffer, n, (uint)_Count) == 0)
+				mode = 0;
+			if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
 			{
 				AttachFile(buffer, file, std.filebuf._Initfl._Openfl);
 				return (std.streambuf*)buffer;
@@ -597,16 +597,16 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe uint CalculateGrowth(std.vector* vector, uint _Newsize)
 	{
-		uint i, j;
+		uint capacity, growth;
 
-		i = (uint)((*(int*)((byte*)vector + 12) - *(int*)((byte*)vector + 4)) / 28);
-		j = i >> 1;
-		if (153391689u - j < i)
+		capacity = (uint)((*(int*)((byte*)vector + 12) - *(int*)((byte*)vector + 4)) / 28);
+		growth = capacity >> 1;
+		if (153391689u - growth < capacity)
 			return _Newsize;
-		j = i + j;
-		if (j < _Newsize)
-			j = _Newsize;
-		return j;
+		growth = capacity + growth;
+		if (growth < _Newsize)
+			growth = _Newsize;
+		return growth;
 	}
 
 	internal static unsafe void MoveRange(std.vector* vector, std.@string* _First, std.@string* _Last, std.@string* _Dest)
@@ -636,16 +636,16 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe std.@string* Allocate(std.allocator* allocator, uint _Count)
 	{
-		uint i;
+		uint bytes;
 		void* p;
 
-		i = _Count * 28u;
+		bytes = _Count * 28u;
 		if (153391689u < _Count)
-			i = uint.MaxValue;
-		if (i >= 4096u)
-			p = AllocateAligned(i);
-		else if (i != 0)
-			p = @new(i);
+			bytes = uint.MaxValue;
+		if (bytes >= 4096u)
+			p = AllocateAligned(bytes);
+		else if (bytes != 0)
+			p = @new(bytes);
 		else
 			p = null;
 		return (std.@string*)p;
@@ -968,11 +968,11 @@ internal partial class Module1
 	/// </summary>
 	internal static uint AllocationSize(uint _Count)
 	{
-		uint n;
+		uint bytes;
 
-		n = _Count * 28u;
+		bytes = _Count * 28u;
 		if (153391689u >= _Count)
-			return n;
+			return bytes;
 		return uint.MaxValue;
 	}
 
